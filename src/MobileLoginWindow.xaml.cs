@@ -23,13 +23,14 @@ namespace MuLauncher
             ShowInTaskbar = false;
         }
 
-        private bool CheckPhone()
+        //手机号和验证码不能为空, 只能由数字组成
+        private bool CheckNumber(string text, string name)
         {
             string err = "";
-            if (PhoneBox.Text.Length < 1)
-                err = "请输入手机号";
-            else if (!Utils.CheckPhoneCodeFormat(PhoneBox.Text))
-                err = "手机号只能由数字组成";
+            if (text.Length < 1)
+                err = "请输入" + name;
+            else if (!Utils.CheckPhoneCodeFormat(text))
+                err = name + "只能由数字组成";
 
             if (err.Length > 0)
                 MessageBox.Show(err);
@@ -39,25 +40,14 @@ namespace MuLauncher
 
         private void Btn_Code_Click(object sender, RoutedEventArgs e)
         {
-            if (CheckPhone())
+            if (CheckNumber(PhoneBox.Text, "手机号"))
                 _SDKController.GetPhoneCode(PhoneBox.Text);
         }
 
         private void Btn_Login_Click(object sender, RoutedEventArgs e)
         {
-            if (!CheckPhone())
+            if (!CheckNumber(PhoneBox.Text, "手机号") || !CheckNumber(CodeBox.Text, "验证码"))
                 return;
-
-            string err = "";
-            if (CodeBox.Text.Length < 1)
-                err = "请输入验证码";
-            else if (!Utils.CheckPhoneCodeFormat(CodeBox.Text))
-                err = "验证码只能由数字组成";
-            if (err.Length > 0)
-            {
-                MessageBox.Show(err);
-                return;
-            }
 
             JObject jsonData = new JObject { { "phone", PhoneBox.Text }, { "code", CodeBox.Text } };
             if (_SDKController.RequestMobileLogin(jsonData))
