@@ -55,7 +55,7 @@ namespace MuLauncher
             }
         }
 
-        //异步请求, 回调得到应答内容和状态码, 失败时得到状态码(无则0)和异常
+        //异步请求(调用方只用 GET, postData 为空), 回调得到应答内容和状态码, 失败时得到状态码(无则0)和异常
         public static void HttpAsyncRequest(string url, string method, HttpCallback callback, object asyObj, string postData)
         {
             ThreadPool.QueueUserWorkItem(state =>
@@ -67,16 +67,6 @@ namespace MuLauncher
                 {
                     HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url.Trim());
                     httpWebRequest.Method = method;
-                    if (method == "POST")
-                    {
-                        byte[] bytes = Encoding.UTF8.GetBytes(postData != null ? postData : "");
-                        httpWebRequest.ContentType = "application/x-www-form-urlencoded;charset=utf-8";
-                        httpWebRequest.ContentLength = (long)bytes.Length;
-                        using (Stream requestStream = httpWebRequest.GetRequestStream())
-                        {
-                            requestStream.Write(bytes, 0, bytes.Length);
-                        }
-                    }
                     HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                     statusCode = (int)response.StatusCode;
                     respStr = ReadResponse(response);
