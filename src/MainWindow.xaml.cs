@@ -212,6 +212,7 @@ namespace MuLauncher
 
         private void Btn_Close_Click(object sender, RoutedEventArgs e)
         {
+            _xmlRoot.RemoveAttribute("password");
             _xmlDoc.Save(Utils.getUserDataPath());
             this.Close();
         }
@@ -688,6 +689,7 @@ namespace MuLauncher
 
                     try
                     {
+                        _xmlRoot.RemoveAttribute("password");
                         _xmlDoc.Save(Utils.getUserDataPath());
                     }
                     catch (Exception)
@@ -723,8 +725,10 @@ namespace MuLauncher
                     {
                         Command.StartProcess(gameStartPath, arguments);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message, "提示");
+                        return;
                     }
                     try
                     {
@@ -824,8 +828,9 @@ namespace MuLauncher
                          })
                          );
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, "提示ModList");
                 }
             }
             else
@@ -926,8 +931,9 @@ namespace MuLauncher
                     if (_needDownload || _needUpdate)
                         DownloadOrStart();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, "提示GameVersion");
                 }
             }
             else

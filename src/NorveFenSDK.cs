@@ -192,7 +192,7 @@ namespace MuLauncher
                     String errno = array[0]["errno"].ToString();
                     if (errno == "0")
                     {
-                        string string1 = string.Format(array[0]["msg"].ToString());
+                        string string1 = array[0]["msg"].ToString();
                         MessageBox.Show(string1, "提示");
                         return true;
                     }
@@ -211,6 +211,7 @@ namespace MuLauncher
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "提示");
             }
 
             return false;
@@ -246,7 +247,7 @@ namespace MuLauncher
                     int index = ss.IndexOf("=");
                     if (index < 0)
                         continue;
-                    String[] mm = ss.Split('=');
+                    String[] mm = { ss.Substring(0, index), Uri.UnescapeDataString(ss.Substring(index + 1)) };
                     if (mm[0] == "code")
                     {
                         code = mm[1];
@@ -719,6 +720,7 @@ namespace MuLauncher
             }
             catch (Exception e)
             {
+                MessageBox.Show(e.Message, "提示");
             }
 
             return false;

@@ -174,8 +174,9 @@ namespace MuLauncher
 				fileStream2.Flush();
 				fileStream2.Close();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				MessageBox.Show(ex.Message, "提示");
 			}
 		}
 
@@ -1025,13 +1026,13 @@ namespace MuLauncher
 				process.Start();
 				using (StreamReader streamReader = new StreamReader(process.StandardOutput.BaseStream, Encoding.Default))
 				{
+					string text = streamReader.ReadToEnd();
 					Thread.Sleep(100);
 					bool flag = !process.HasExited;
 					if (flag)
 					{
 						process.Kill();
 					}
-					string text = streamReader.ReadToEnd();
 					streamReader.Close();
 					bool flag2 = recordLog;
 					if (flag2)
@@ -1053,10 +1054,13 @@ namespace MuLauncher
 		{
 			string queryString = "select *from win32_OperatingSystem";
 			SelectQuery query = new SelectQuery(queryString);
-			ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query);
-			foreach (ManagementBaseObject managementBaseObject in managementObjectSearcher.Get())
+			using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query))
+			using (ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
 			{
-				return managementBaseObject["Version"].ToString();
+				foreach (ManagementBaseObject managementBaseObject in managementObjectCollection)
+				{
+					return managementBaseObject["Version"].ToString();
+				}
 			}
 			return null;
 		}
@@ -1293,7 +1297,7 @@ namespace MuLauncher
 								bool flag4 = text2 != null && text2.Length > 0 && array3[1] != null;
 								if (flag4)
 								{
-									jObject.Add(text2, array3[1]);
+									jObject.Add(text2, Uri.UnescapeDataString(text.Substring(text2.Length + 1)));
 								}
 							}
 						}
@@ -1333,7 +1337,7 @@ namespace MuLauncher
 						{
 							registryKey.SetValue(fileName, num);
 						}
-						localMachine.Close();
+						registryKey.Close();
 					}
 					catch (Exception ex)
 					{
