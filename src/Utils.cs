@@ -77,9 +77,8 @@ namespace MuLauncher
 		public static GameVersion getLocalGameVersion(string gameId)
 		{
 			string gameVersionPath = Utils.getGameVersionPath(gameId);
-			bool flag = !File.Exists(gameVersionPath);
 			GameVersion gameVersion;
-			if (flag)
+			if (!File.Exists(gameVersionPath))
 			{
 				gameVersion = null;
 			}
@@ -104,8 +103,7 @@ namespace MuLauncher
 		{
 			string text = Utils.getGameFilePath(gameId);
 			string text2 = text + "mod_launcher\\stab";
-			bool flag = !Directory.Exists(text2);
-			if (flag)
+			if (!Directory.Exists(text2))
 			{
 				Directory.CreateDirectory(text2);
 			}
@@ -116,8 +114,7 @@ namespace MuLauncher
 		{
 			string text = (string)data.GetValue("gameId");
 			string passwordPath = Utils.getPasswordPath(text);
-			bool flag = !File.Exists(passwordPath);
-			if (flag)
+			if (!File.Exists(passwordPath))
 			{
 				try
 				{
@@ -153,8 +150,7 @@ namespace MuLauncher
 		{
 			string text = (string)data.GetValue("gameId");
 			string gameConfigPath = Utils.getGameConfigPath(text);
-			bool flag = !File.Exists(gameConfigPath);
-			if (flag)
+			if (!File.Exists(gameConfigPath))
 			{
 				try
 				{
@@ -202,8 +198,7 @@ namespace MuLauncher
 				'.'
 			});
 			int result;
-			bool flag = array.Length != array2.Length;
-			if (flag)
+			if (array.Length != array2.Length)
 			{
 				result = 1;
 			}
@@ -211,14 +206,12 @@ namespace MuLauncher
 			{
 				for (int i = 0; i < array.Length; i++)
 				{
-					bool flag2 = int.Parse(array[i]) > int.Parse(array2[i]);
-					if (flag2)
+					if (int.Parse(array[i]) > int.Parse(array2[i]))
 					{
 						result = 0;
 						return result;
 					}
-					bool flag3 = int.Parse(array[i]) < int.Parse(array2[i]);
-					if (flag3)
+					if (int.Parse(array[i]) < int.Parse(array2[i]))
 					{
 						result = 1;
 						return result;
@@ -242,8 +235,7 @@ namespace MuLauncher
 			StringBuilder stringBuilder = new StringBuilder(1024);
 			foreach (KeyValuePair<string, string> current in dic)
 			{
-				bool flag = current.Key != null && current.Key.Length > 0 && current.Value != null && current.Value.Length > 0;
-				if (flag)
+				if (current.Key != null && current.Key.Length > 0 && current.Value != null && current.Value.Length > 0)
 				{
 					stringBuilder.AppendFormat("{0}={1}&", current.Key, current.Value);
 				}
@@ -256,8 +248,7 @@ namespace MuLauncher
 		public static string Md5(string str, bool needEncode = false)
 		{
 			string text = str;
-			bool flag = needEncode;
-			if (flag)
+			if (needEncode)
 			{
 				text = Utils.Encode(str);
 			}
@@ -298,9 +289,7 @@ namespace MuLauncher
 			for (int i = 0; i < array.Length; i++)
 			{
 				string cString = array[i].ToString();
-				bool flag = Utils.IsChinese(cString);
-
-				if (flag)
+				if (Utils.IsChinese(cString))
 				{
 					text += Utils.EncodeChinese(cString);
 				}
@@ -328,9 +317,7 @@ namespace MuLauncher
 			bool result = false;
 			for (int i = 0; i < CString.Length; i++)
 			{
-				bool flag = Convert.ToInt32(Convert.ToChar(CString.Substring(i, 1))) < Convert.ToInt32(Convert.ToChar(128));
-
-				if (flag)
+				if (Convert.ToInt32(Convert.ToChar(CString.Substring(i, 1))) < Convert.ToInt32(Convert.ToChar(128)))
 				{
 					result = false;
 				}
@@ -673,13 +660,11 @@ namespace MuLauncher
 						text = current["UUID"].ToString();
 					}
 				}
-				bool flag = text == null;
-				if (flag)
+				if (text == null)
 				{
 					return null;
 				}
-				bool flag2 = text.IndexOf("00000000-0000-0000-0000-000000000000") >= 0 || text.IndexOf("FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF") >= 0;
-				if (flag2)
+				if (text.IndexOf("00000000-0000-0000-0000-000000000000") >= 0 || text.IndexOf("FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF") >= 0)
 				{
 					return null;
 				}
@@ -700,18 +685,15 @@ namespace MuLauncher
 				for (int i = 0; i < array.Length; i++)
 				{
 					NetworkInterface networkInterface = array[i];
-					bool flag = networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet && networkInterface.GetPhysicalAddress().ToString().Length != 0;
-					if (flag)
+					if (networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet && networkInterface.GetPhysicalAddress().ToString().Length != 0)
 					{
 						string name = text + networkInterface.Id + "\\Connection";
 						RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(name, false);
-						bool flag2 = registryKey != null;
-						if (flag2)
+						if (registryKey != null)
 						{
 							string text3 = registryKey.GetValue("PnpInstanceID", "").ToString();
 							int num = Convert.ToInt32(registryKey.GetValue("MediaSubType", 0));
-							bool flag3 = text3.Length > 3 && text3.Substring(0, 3) == "PCI";
-							if (flag3)
+							if (text3.Length > 3 && text3.Substring(0, 3) == "PCI")
 							{
 								text2 = networkInterface.GetPhysicalAddress().ToString();
 								for (int j = 1; j < 6; j++)
@@ -727,18 +709,15 @@ namespace MuLauncher
 			catch
 			{
 			}
-			bool flag4 = text2 == null || text2.Length < 1;
-			if (flag4)
+			if (text2 == null || text2.Length < 1)
 			{
 				string uUID = Utils.GetUUID();
-				bool flag5 = uUID != null && uUID.Length > 0;
-				if (flag5)
+				if (uUID != null && uUID.Length > 0)
 				{
 					text2 = uUID;
 				}
 			}
-			bool flag6 = !onlyMAC && (text2 == null || text2.Length < 1);
-			if (flag6)
+			if (!onlyMAC && (text2 == null || text2.Length < 1))
 			{
 				string text4 = Utils.GetTimestamp();
 				Random random = new Random(Utils.GetNewSeed());
@@ -751,9 +730,8 @@ namespace MuLauncher
 		public static string GetFileSize(long size)
 		{
 			double num = 1024.0;
-			bool flag = (double)size < num;
 			string result;
-			if (flag)
+			if ((double)size < num)
 			{
 				result = string.Concat(new object[]
 				{
@@ -763,22 +741,19 @@ namespace MuLauncher
 			}
 			else
 			{
-				bool flag2 = (double)size < Math.Pow(num, 2.0);
-				if (flag2)
+				if ((double)size < Math.Pow(num, 2.0))
 				{
 					result = ((double)size / num).ToString("f2") + "K";
 				}
 				else
 				{
-					bool flag3 = (double)size < Math.Pow(num, 3.0);
-					if (flag3)
+					if ((double)size < Math.Pow(num, 3.0))
 					{
 						result = ((double)size / Math.Pow(num, 2.0)).ToString("f2") + "M";
 					}
 					else
 					{
-						bool flag4 = (double)size < Math.Pow(num, 4.0);
-						if (flag4)
+						if ((double)size < Math.Pow(num, 4.0))
 						{
 							result = ((double)size / Math.Pow(num, 3.0)).ToString("f2") + "G";
 						}
@@ -794,18 +769,15 @@ namespace MuLauncher
 
 		public static void ExtractZip(string zipFileName, string targetDirectory, Delegate progressDelegate)
 		{
-			bool flag = string.IsNullOrEmpty(zipFileName);
-			if (flag)
+			if (string.IsNullOrEmpty(zipFileName))
 			{
 				throw new ArgumentNullException("zipFileName", "zipFileName can not be null or empty.");
 			}
-			bool flag2 = !File.Exists(zipFileName);
-			if (flag2)
+			if (!File.Exists(zipFileName))
 			{
 				throw new FileNotFoundException(zipFileName + " can not be found.");
 			}
-			bool flag3 = string.IsNullOrEmpty(targetDirectory);
-			if (flag3)
+			if (string.IsNullOrEmpty(targetDirectory))
 			{
 				targetDirectory = Path.Combine(Path.GetDirectoryName(zipFileName), Path.GetFileNameWithoutExtension(zipFileName));
 			}
@@ -819,16 +791,13 @@ namespace MuLauncher
 					{
 						continue;
 					}
-					bool isDirectory = nextEntry.IsDirectory;
-					if (isDirectory)
+					if (nextEntry.IsDirectory)
 					{
 						Directory.CreateDirectory(path);
 					}
-					bool isFile = nextEntry.IsFile;
-					if (isFile)
+					if (nextEntry.IsFile)
 					{
-						bool flag4 = !Directory.Exists(Path.GetDirectoryName(path));
-						if (flag4)
+						if (!Directory.Exists(Path.GetDirectoryName(path)))
 						{
 							Directory.CreateDirectory(Path.GetDirectoryName(path));
 						}
@@ -837,8 +806,7 @@ namespace MuLauncher
 						double num2 = 0.0;
 						foreach (ZipEntry current in zipFile)
 						{
-							bool isFile2 = current.IsFile;
-							if (isFile2)
+							if (current.IsFile)
 							{
 								num += current.Size;
 							}
@@ -851,8 +819,7 @@ namespace MuLauncher
 							while (true)
 							{
 								num3 = zipInputStream.Read(array, 0, array.Length);
-								bool flag5 = num3 > 0;
-								if (!flag5)
+								if (num3 <= 0)
 								{
 									break;
 								}
@@ -924,8 +891,7 @@ namespace MuLauncher
 			{
 				string path = Utils.getRootPath() + "log.txt";
 				FileStream fileStream;
-				bool flag = File.Exists(path);
-				if (flag)
+				if (File.Exists(path))
 				{
 					fileStream = new FileStream(path, FileMode.Append, FileAccess.Write);
 				}
@@ -975,8 +941,7 @@ namespace MuLauncher
 				{
 					'x'
 				});
-				bool flag = width > int.Parse(array[0]) && height > int.Parse(array[1]);
-				if (flag)
+				if (width > int.Parse(array[0]) && height > int.Parse(array[1]))
 				{
 					result = i + 1;
 				}
@@ -988,9 +953,8 @@ namespace MuLauncher
 		{
 			string text = Utils.RunApp("route", "print", true);
 			Match match = Regex.Match(text, "0.0.0.0\\s+0.0.0.0\\s+(\\d+.\\d+.\\d+.\\d+)\\s+(\\d+.\\d+.\\d+.\\d+)");
-			bool success = match.Success;
 			string result;
-			if (success)
+			if (match.Success)
 			{
 				result = match.Groups[2].Value;
 			}
@@ -1028,14 +992,12 @@ namespace MuLauncher
 				{
 					string text = streamReader.ReadToEnd();
 					Thread.Sleep(100);
-					bool flag = !process.HasExited;
-					if (flag)
+					if (!process.HasExited)
 					{
 						process.Kill();
 					}
 					streamReader.Close();
-					bool flag2 = recordLog;
-					if (flag2)
+					if (recordLog)
 					{
 						Trace.WriteLine(text);
 					}
@@ -1099,9 +1061,8 @@ namespace MuLauncher
 		{
 			Random random = new Random(Utils.GetNewSeed());
 			int num = random.Next(0, 123);
-			bool flag = num < 10;
 			string result;
-			if (flag)
+			if (num < 10)
 			{
 				result = num.ToString();
 			}
@@ -1114,8 +1075,7 @@ namespace MuLauncher
 		}
 		public static void SaveAccount(string name, string account, string password)
 		{
-			bool flag = Define.SDK_ID != 0 && Define.SDK_ID != 1;
-			if (!flag)
+			if (Define.SDK_ID == 0 || Define.SDK_ID == 1)
 			{
 				string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
 				string path = Path.Combine(folderPath, name);
@@ -1183,32 +1143,27 @@ namespace MuLauncher
 		public static List<string> GetInstallParams(string installName = "", string cmdParam = "", int count = 1)
 		{
 			List<string> list = new List<string>();
-			bool flag = cmdParam != null && cmdParam.Length > 0;
-			if (flag)
+			if (cmdParam != null && cmdParam.Length > 0)
 			{
 				string[] array = cmdParam.Split(new char[]
 				{
 					' '
 				});
 				int num = array.Length;
-				bool flag2 = num > 1;
-				if (flag2)
+				if (num > 1)
 				{
 					bool flag3 = false;
 					for (int i = 0; i < num; i++)
 					{
-						bool flag4 = array[i].Length > 0;
-						if (flag4)
+						if (array[i].Length > 0)
 						{
-							bool flag5 = flag3;
-							if (flag5)
+							if (flag3)
 							{
 								string[] array2 = array[i].Split(new char[]
 								{
 									'_'
 								});
-								bool flag6 = array2.Length != 0;
-								if (flag6)
+								if (array2.Length != 0)
 								{
 									string[] array3 = array2;
 									foreach (string item in array3)
@@ -1217,8 +1172,7 @@ namespace MuLauncher
 									}
 								}
 							}
-							bool flag7 = array[i].IndexOf(".exe") >= 0;
-							if (flag7)
+							if (array[i].IndexOf(".exe") >= 0)
 							{
 								flag3 = true;
 							}
@@ -1226,13 +1180,11 @@ namespace MuLauncher
 					}
 				}
 			}
-			bool flag8 = list.Count < count;
-			if (flag8)
+			if (list.Count < count)
 			{
 				list.Clear();
 			}
-			bool flag9 = list.Count == 0 && installName != null && installName.Length > 0;
-			if (flag9)
+			if (list.Count == 0 && installName != null && installName.Length > 0)
 			{
 				string str = installName.Replace(".exe", "");
 				str = str.Replace(" ", "");
@@ -1241,8 +1193,7 @@ namespace MuLauncher
 					'_'
 				});
 				int num2 = array4.Length;
-				bool flag10 = num2 > 1;
-				if (flag10)
+				if (num2 > 1)
 				{
 					for (int j = 1; j < num2; j++)
 					{
@@ -1250,8 +1201,7 @@ namespace MuLauncher
 					}
 				}
 			}
-			bool flag11 = list.Count < count;
-			if (flag11)
+			if (list.Count < count)
 			{
 				list.Clear();
 			}
@@ -1265,9 +1215,8 @@ namespace MuLauncher
 
 		public static JObject ParseParam(string str)
 		{
-			bool flag = str == null || str.Length < 1;
 			JObject result;
-			if (flag)
+			if (str == null || str.Length < 1)
 			{
 				result = null;
 			}
@@ -1283,19 +1232,16 @@ namespace MuLauncher
 					string[] array2 = array;
 					foreach (string text in array2)
 					{
-						bool flag2 = text.IndexOf("=") >= 0;
-						if (flag2)
+						if (text.IndexOf("=") >= 0)
 						{
 							string[] array3 = text.Split(new char[]
 							{
 								'='
 							});
-							bool flag3 = array3 != null && array3.Length != 0;
-							if (flag3)
+							if (array3 != null && array3.Length != 0)
 							{
 								string text2 = array3[0];
-								bool flag4 = text2 != null && text2.Length > 0 && array3[1] != null;
-								if (flag4)
+								if (text2 != null && text2.Length > 0 && array3[1] != null)
 								{
 									jObject.Add(text2, Uri.UnescapeDataString(text.Substring(text2.Length + 1)));
 								}
