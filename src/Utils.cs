@@ -86,8 +86,8 @@ namespace MuLauncher
 			{
 				using (StreamReader streamReader = new StreamReader(gameVersionPath))
 				{
-					string text = streamReader.ReadToEnd();
-					gameVersion = JsonConvert.DeserializeObject<GameVersion>(text);
+					string json = streamReader.ReadToEnd();
+					gameVersion = JsonConvert.DeserializeObject<GameVersion>(json);
 				}
 			}
 			return gameVersion;
@@ -101,19 +101,19 @@ namespace MuLauncher
 
 		public static string getPasswordPath(string gameId)
 		{
-			string text = Utils.getGameFilePath(gameId);
-			string text2 = text + "mod_launcher\\stab";
-			if (!Directory.Exists(text2))
+			string gameFilePath = Utils.getGameFilePath(gameId);
+			string stabPath = gameFilePath + "mod_launcher\\stab";
+			if (!Directory.Exists(stabPath))
 			{
-				Directory.CreateDirectory(text2);
+				Directory.CreateDirectory(stabPath);
 			}
-			return text + "mod_launcher\\stab\\password_env.json";
+			return gameFilePath + "mod_launcher\\stab\\password_env.json";
 		}
 
 		public static void savePassword(JObject data)
 		{
-			string text = (string)data.GetValue("gameId");
-			string passwordPath = Utils.getPasswordPath(text);
+			string gameId = (string)data.GetValue("gameId");
+			string passwordPath = Utils.getPasswordPath(gameId);
 			if (!File.Exists(passwordPath))
 			{
 				try
@@ -142,14 +142,14 @@ namespace MuLauncher
 
 		public static string getGameConfigPath(string gameId)
 		{
-			string text = Utils.getGameFilePath(gameId);
-			return text + "mod_launcher\\stab\\launcher_env.json";
+			string gameFilePath = Utils.getGameFilePath(gameId);
+			return gameFilePath + "mod_launcher\\stab\\launcher_env.json";
 		}
 
 		public static void saveGameConfig(JObject data)
 		{
-			string text = (string)data.GetValue("gameId");
-			string gameConfigPath = Utils.getGameConfigPath(text);
+			string gameId = (string)data.GetValue("gameId");
+			string gameConfigPath = Utils.getGameConfigPath(gameId);
 			if (!File.Exists(gameConfigPath))
 			{
 				try
@@ -189,32 +189,24 @@ namespace MuLauncher
 
 		public static int cmpVersion(string v1, string v2)
 		{
-			string[] array = v1.Split(new char[]
-			{
-				'.'
-			});
-			string[] array2 = v2.Split(new char[]
-			{
-				'.'
-			});
+			string[] parts1 = v1.Split('.');
+			string[] parts2 = v2.Split('.');
 			int result;
-			if (array.Length != array2.Length)
+			if (parts1.Length != parts2.Length)
 			{
 				result = 1;
 			}
 			else
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < parts1.Length; i++)
 				{
-					if (int.Parse(array[i]) > int.Parse(array2[i]))
+					if (int.Parse(parts1[i]) > int.Parse(parts2[i]))
 					{
-						result = 0;
-						return result;
+						return 0;
 					}
-					if (int.Parse(array[i]) < int.Parse(array2[i]))
+					if (int.Parse(parts1[i]) < int.Parse(parts2[i]))
 					{
-						result = 1;
-						return result;
+						return 1;
 					}
 				}
 				result = 0;
@@ -231,7 +223,7 @@ namespace MuLauncher
 		{
 			dic = (from v in dic
 			orderby v.Key
-			select v).ToDictionary((KeyValuePair<string, string> keyItem) => keyItem.Key, (KeyValuePair<string, string> valueItem) => valueItem.Value);
+			select v).ToDictionary(keyItem => keyItem.Key, valueItem => valueItem.Value);
 			StringBuilder stringBuilder = new StringBuilder(1024);
 			foreach (KeyValuePair<string, string> current in dic)
 			{
@@ -240,10 +232,7 @@ namespace MuLauncher
 					stringBuilder.AppendFormat("{0}={1}&", current.Key, current.Value);
 				}
 			}
-			return stringBuilder.ToString().TrimEnd(new char[]
-			{
-				'&'
-			});
+			return stringBuilder.ToString().TrimEnd('&');
 		}
 		public static string Md5(string str, bool needEncode = false)
 		{
@@ -253,52 +242,43 @@ namespace MuLauncher
 				text = Utils.Encode(str);
 			}
 			string result = string.Empty;
-			bool flag2 = string.IsNullOrEmpty(text);
-			string result2;
-			if (flag2)
+			if (!string.IsNullOrEmpty(text))
 			{
-				result2 = result;
-			}
-			else
-			{
-				using (MD5 mD = MD5.Create())
+				using (MD5 md5 = MD5.Create())
 				{
-					result = Utils.GetMd5Hash(mD, text);
+					result = Utils.GetMd5Hash(md5, text);
 				}
-				result2 = result;
 			}
-			return result2;
+			return result;
 		}
 
 		public static string GetMd5Hash(MD5 md5Hash, string input)
 		{
-			byte[] array = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(input));
+			byte[] hash = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(input));
 			StringBuilder stringBuilder = new StringBuilder();
-			byte[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < hash.Length; i++)
 			{
-				byte b = array2[i];
-				stringBuilder.Append(b.ToString("x2"));
+				stringBuilder.Append(hash[i].ToString("x2"));
 			}
 			return stringBuilder.ToString();
 		}
 		public static string Encode(string str)
 		{
-			char[] array = str.ToCharArray();
-			string text = "";
-			for (int i = 0; i < array.Length; i++)
+			char[] chars = str.ToCharArray();
+			string encoded = "";
+			for (int i = 0; i < chars.Length; i++)
 			{
-				string cString = array[i].ToString();
+				string cString = chars[i].ToString();
 				if (Utils.IsChinese(cString))
 				{
-					text += Utils.EncodeChinese(cString);
+					encoded += Utils.EncodeChinese(cString);
 				}
 				else
 				{
-					text += cString;
+					encoded += cString;
 				}
 			}
-			return text;
+			return encoded;
 		}
 
 		public static string EncodeChinese(string str)
@@ -317,15 +297,15 @@ namespace MuLauncher
 			bool result = false;
 			for (int i = 0; i < CString.Length; i++)
 			{
-				if (Convert.ToInt32(Convert.ToChar(CString.Substring(i, 1))) < Convert.ToInt32(Convert.ToChar(128)))
+				if (CString[i] < 128)
 				{
 					result = false;
 				}
 				else
 				{
-					result = true;
-					return result;
+					return true;
 				}
+
 			}
 			return result;
 		}
@@ -649,7 +629,7 @@ namespace MuLauncher
 
 		public static string GetUUID()
 		{
-			string text = null;
+			string uuid = null;
 			try
 			{
 				SelectQuery query = new SelectQuery("select * from Win32_ComputerSystemProduct");
@@ -657,14 +637,14 @@ namespace MuLauncher
 				{
 					foreach (ManagementBaseObject current in managementObjectSearcher.Get())
 					{
-						text = current["UUID"].ToString();
+						uuid = current["UUID"].ToString();
 					}
 				}
-				if (text == null)
+				if (uuid == null)
 				{
 					return null;
 				}
-				if (text.IndexOf("00000000-0000-0000-0000-000000000000") >= 0 || text.IndexOf("FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF") >= 0)
+				if (uuid.IndexOf("00000000-0000-0000-0000-000000000000") >= 0 || uuid.IndexOf("FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF") >= 0)
 				{
 					return null;
 				}
@@ -672,33 +652,32 @@ namespace MuLauncher
 			catch
 			{
 			}
-			return text;
+			return uuid;
 		}
 		public static string GetMacAddressByNetworkInformation(bool onlyMAC = false)
 		{
-			string text = "SYSTEM\\CurrentControlSet\\Control\\Network\\{4D36E972-E325-11CE-BFC1-08002BE10318}\\";
-			string text2 = string.Empty;
+			string networkKey = "SYSTEM\\CurrentControlSet\\Control\\Network\\{4D36E972-E325-11CE-BFC1-08002BE10318}\\";
+			string macAddress = string.Empty;
 			try
 			{
 				NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
-				NetworkInterface[] array = allNetworkInterfaces;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < allNetworkInterfaces.Length; i++)
 				{
-					NetworkInterface networkInterface = array[i];
+					NetworkInterface networkInterface = allNetworkInterfaces[i];
 					if (networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet && networkInterface.GetPhysicalAddress().ToString().Length != 0)
 					{
-						string name = text + networkInterface.Id + "\\Connection";
+						string name = networkKey + networkInterface.Id + "\\Connection";
 						RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(name, false);
 						if (registryKey != null)
 						{
-							string text3 = registryKey.GetValue("PnpInstanceID", "").ToString();
-							int num = Convert.ToInt32(registryKey.GetValue("MediaSubType", 0));
-							if (text3.Length > 3 && text3.Substring(0, 3) == "PCI")
+							string pnpInstanceId = registryKey.GetValue("PnpInstanceID", "").ToString();
+							int mediaSubType = Convert.ToInt32(registryKey.GetValue("MediaSubType", 0));
+							if (pnpInstanceId.Length > 3 && pnpInstanceId.Substring(0, 3) == "PCI")
 							{
-								text2 = networkInterface.GetPhysicalAddress().ToString();
+								macAddress = networkInterface.GetPhysicalAddress().ToString();
 								for (int j = 1; j < 6; j++)
 								{
-									text2 = text2.Insert(3 * j - 1, ":");
+									macAddress = macAddress.Insert(3 * j - 1, ":");
 								}
 								break;
 							}
@@ -709,60 +688,47 @@ namespace MuLauncher
 			catch
 			{
 			}
-			if (text2 == null || text2.Length < 1)
+			if (macAddress == null || macAddress.Length < 1)
 			{
-				string uUID = Utils.GetUUID();
-				if (uUID != null && uUID.Length > 0)
+				string uuid = Utils.GetUUID();
+				if (uuid != null && uuid.Length > 0)
 				{
-					text2 = uUID;
+					macAddress = uuid;
 				}
 			}
-			if (!onlyMAC && (text2 == null || text2.Length < 1))
+			if (!onlyMAC && (macAddress == null || macAddress.Length < 1))
 			{
-				string text4 = Utils.GetTimestamp();
+				string timestamp = Utils.GetTimestamp();
 				Random random = new Random(Utils.GetNewSeed());
-				int num2 = random.Next(100000);
-				text2 = string.Format("{0}:{1}", text4, num2);
+				int randomNumber = random.Next(100000);
+				macAddress = string.Format("{0}:{1}", timestamp, randomNumber);
 			}
-			return text2;
+			return macAddress;
 		}
 
 		public static string GetFileSize(long size)
 		{
-			double num = 1024.0;
+			double unit = 1024.0;
 			string result;
-			if ((double)size < num)
+			if (size < unit)
 			{
-				result = string.Concat(new object[]
-				{
-					size,
-					"B"
-				});
+				result = size + "B";
+			}
+			else if (size < Math.Pow(unit, 2.0))
+			{
+				result = (size / unit).ToString("f2") + "K";
+			}
+			else if (size < Math.Pow(unit, 3.0))
+			{
+				result = (size / Math.Pow(unit, 2.0)).ToString("f2") + "M";
+			}
+			else if (size < Math.Pow(unit, 4.0))
+			{
+				result = (size / Math.Pow(unit, 3.0)).ToString("f2") + "G";
 			}
 			else
 			{
-				if ((double)size < Math.Pow(num, 2.0))
-				{
-					result = ((double)size / num).ToString("f2") + "K";
-				}
-				else
-				{
-					if ((double)size < Math.Pow(num, 3.0))
-					{
-						result = ((double)size / Math.Pow(num, 2.0)).ToString("f2") + "M";
-					}
-					else
-					{
-						if ((double)size < Math.Pow(num, 4.0))
-						{
-							result = ((double)size / Math.Pow(num, 3.0)).ToString("f2") + "G";
-						}
-						else
-						{
-							result = ((double)size / Math.Pow(num, 4.0)).ToString("f2") + "T";
-						}
-					}
-				}
+				result = (size / Math.Pow(unit, 4.0)).ToString("f2") + "T";
 			}
             return result;
 		}
@@ -802,30 +768,30 @@ namespace MuLauncher
 							Directory.CreateDirectory(Path.GetDirectoryName(path));
 						}
 						ZipFile zipFile = new ZipFile(zipFileName);
-						long num = 0L;
-						double num2 = 0.0;
+						long totalSize = 0L;
+						double extractedSize = 0.0;
 						foreach (ZipEntry current in zipFile)
 						{
 							if (current.IsFile)
 							{
-								num += current.Size;
+								totalSize += current.Size;
 							}
 						}
 						zipFile.Close();
 						using (FileStream fileStream = File.Create(path))
 						{
-							int num3 = 2048;
-							byte[] array = new byte[2048];
+							int bytesRead;
+							byte[] buffer = new byte[2048];
 							while (true)
 							{
-								num3 = zipInputStream.Read(array, 0, array.Length);
-								if (num3 <= 0)
+								bytesRead = zipInputStream.Read(buffer, 0, buffer.Length);
+								if (bytesRead <= 0)
 								{
 									break;
 								}
-								fileStream.Write(array, 0, num3);
-                                num2 += (double)num3;
-                                progressDelegate.DynamicInvoke(new object[] {num2 / num * 100.0});
+								fileStream.Write(buffer, 0, bytesRead);
+                                extractedSize += bytesRead;
+                                progressDelegate.DynamicInvoke(new object[] {extractedSize / totalSize * 100.0});
 							}
 							fileStream.Close();
 						}
@@ -852,16 +818,16 @@ namespace MuLauncher
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 				httpWebRequest.Method = "POST";
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded;charset=utf-8";
-				string s = jsonParas;
-				byte[] bytes = Encoding.UTF8.GetBytes(s);
-				httpWebRequest.ContentLength = (long)bytes.Length;
+				byte[] bytes = Encoding.UTF8.GetBytes(jsonParas);
+				httpWebRequest.ContentLength = bytes.Length;
 				ServicePointManager.Expect100Continue = false;
 				using (Stream requestStream = httpWebRequest.GetRequestStream())
 				{
 					requestStream.Write(bytes, 0, bytes.Length);
 					requestStream.Flush();
 				}
-				using ((HttpWebResponse)httpWebRequest.GetResponse())
+				using (httpWebRequest.GetResponse())
+
 				{
 				}
 			}
@@ -937,11 +903,8 @@ namespace MuLauncher
 			int height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
 			for (int i = 0; i < Utils._resolutionTable.Length; i++)
 			{
-				string[] array = Utils._resolutionTable[i].Split(new char[]
-				{
-					'x'
-				});
-				if (width > int.Parse(array[0]) && height > int.Parse(array[1]))
+				string[] size = Utils._resolutionTable[i].Split('x');
+				if (width > int.Parse(size[0]) && height > int.Parse(size[1]))
 				{
 					result = i + 1;
 				}
@@ -951,8 +914,8 @@ namespace MuLauncher
 
 		public static string GetLocalIP()
 		{
-			string text = Utils.RunApp("route", "print", true);
-			Match match = Regex.Match(text, "0.0.0.0\\s+0.0.0.0\\s+(\\d+.\\d+.\\d+.\\d+)\\s+(\\d+.\\d+.\\d+.\\d+)");
+			string routeTable = Utils.RunApp("route", "print", true);
+			Match match = Regex.Match(routeTable, "0.0.0.0\\s+0.0.0.0\\s+(\\d+.\\d+.\\d+.\\d+)\\s+(\\d+.\\d+.\\d+.\\d+)");
 			string result;
 			if (match.Success)
 			{
@@ -964,9 +927,9 @@ namespace MuLauncher
 				{
 					TcpClient tcpClient = new TcpClient();
 					tcpClient.Connect("www.baidu.com", 80);
-					string text2 = ((IPEndPoint)tcpClient.Client.LocalEndPoint).Address.ToString();
+					string localIp = ((IPEndPoint)tcpClient.Client.LocalEndPoint).Address.ToString();
 					tcpClient.Close();
-					result = text2;
+					result = localIp;
 				}
 				catch (Exception)
 				{
@@ -990,7 +953,7 @@ namespace MuLauncher
 				process.Start();
 				using (StreamReader streamReader = new StreamReader(process.StandardOutput.BaseStream, Encoding.Default))
 				{
-					string text = streamReader.ReadToEnd();
+					string output = streamReader.ReadToEnd();
 					Thread.Sleep(100);
 					if (!process.HasExited)
 					{
@@ -999,9 +962,9 @@ namespace MuLauncher
 					streamReader.Close();
 					if (recordLog)
 					{
-						Trace.WriteLine(text);
+						Trace.WriteLine(output);
 					}
-					result = text;
+					result = output;
 				}
 			}
 			catch (Exception ex)
@@ -1040,35 +1003,34 @@ namespace MuLauncher
 
 		public static int GetNewSeed()
 		{
-			byte[] array = new byte[4];
-			RNGCryptoServiceProvider rNGCryptoServiceProvider = new RNGCryptoServiceProvider();
-			rNGCryptoServiceProvider.GetBytes(array);
-			return BitConverter.ToInt32(array, 0);
+			byte[] bytes = new byte[4];
+			RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
+			rng.GetBytes(bytes);
+			return BitConverter.ToInt32(bytes, 0);
 		}
 
 		public static string GerRandomString(int len)
 		{
-			string text = string.Empty;
+			string randomString = string.Empty;
 			for (int i = 0; i < len; i++)
 			{
-				string str = Utils.GetChar();
-				text += str;
+				randomString += Utils.GetChar();
 			}
-			return text;
+			return randomString;
 		}
 
 		public static string GetChar()
 		{
 			Random random = new Random(Utils.GetNewSeed());
-			int num = random.Next(0, 123);
+			int code = random.Next(0, 123);
 			string result;
-			if (num < 10)
+			if (code < 10)
 			{
-				result = num.ToString();
+				result = code.ToString();
 			}
 			else
 			{
-				char c = (char)num;
+				char c = (char)code;
 				result = (char.IsLower(c) ? c.ToString() : Utils.GetChar());
 			}
 			return result;
@@ -1145,36 +1107,29 @@ namespace MuLauncher
 			List<string> list = new List<string>();
 			if (cmdParam != null && cmdParam.Length > 0)
 			{
-				string[] array = cmdParam.Split(new char[]
+				string[] cmdParts = cmdParam.Split(' ');
+				int partCount = cmdParts.Length;
+				if (partCount > 1)
 				{
-					' '
-				});
-				int num = array.Length;
-				if (num > 1)
-				{
-					bool flag3 = false;
-					for (int i = 0; i < num; i++)
+					bool afterExe = false;
+					for (int i = 0; i < partCount; i++)
 					{
-						if (array[i].Length > 0)
+						if (cmdParts[i].Length > 0)
 						{
-							if (flag3)
+							if (afterExe)
 							{
-								string[] array2 = array[i].Split(new char[]
+								string[] values = cmdParts[i].Split('_');
+								if (values.Length != 0)
 								{
-									'_'
-								});
-								if (array2.Length != 0)
-								{
-									string[] array3 = array2;
-									foreach (string item in array3)
+									foreach (string item in values)
 									{
 										list.Add(item);
 									}
 								}
 							}
-							if (array[i].IndexOf(".exe") >= 0)
+							if (cmdParts[i].IndexOf(".exe") >= 0)
 							{
-								flag3 = true;
+								afterExe = true;
 							}
 						}
 					}
@@ -1188,16 +1143,13 @@ namespace MuLauncher
 			{
 				string str = installName.Replace(".exe", "");
 				str = str.Replace(" ", "");
-				string[] array4 = str.Split(new char[]
+				string[] nameParts = str.Split('_');
+				int namePartCount = nameParts.Length;
+				if (namePartCount > 1)
 				{
-					'_'
-				});
-				int num2 = array4.Length;
-				if (num2 > 1)
-				{
-					for (int j = 1; j < num2; j++)
+					for (int j = 1; j < namePartCount; j++)
 					{
-						list.Add(array4[j]);
+						list.Add(nameParts[j]);
 					}
 				}
 			}
@@ -1225,25 +1177,18 @@ namespace MuLauncher
 				JObject jObject = new JObject();
 				try
 				{
-					string[] array = str.Split(new char[]
+					string[] pairs = str.Split('&');
+					foreach (string pair in pairs)
 					{
-						'&'
-					});
-					string[] array2 = array;
-					foreach (string text in array2)
-					{
-						if (text.IndexOf("=") >= 0)
+						if (pair.IndexOf("=") >= 0)
 						{
-							string[] array3 = text.Split(new char[]
+							string[] keyValue = pair.Split('=');
+							if (keyValue != null && keyValue.Length != 0)
 							{
-								'='
-							});
-							if (array3 != null && array3.Length != 0)
-							{
-								string text2 = array3[0];
-								if (text2 != null && text2.Length > 0 && array3[1] != null)
+								string key = keyValue[0];
+								if (key != null && key.Length > 0 && keyValue[1] != null)
 								{
-									jObject.Add(text2, Uri.UnescapeDataString(text.Substring(text2.Length + 1)));
+									jObject.Add(key, Uri.UnescapeDataString(pair.Substring(key.Length + 1)));
 								}
 							}
 						}
@@ -1394,6 +1339,7 @@ namespace MuLauncher
 			return browserVersion;
 		}
 		private static uint GeoEmulationModee(int browserVersion)
+
 		{
 			uint mode = 11000; // Internet Explorer 11. Webpages containing standards-based !DOCTYPE directives are displayed in IE11 Standards mode. 
 			switch (browserVersion)
