@@ -1009,7 +1009,7 @@ namespace MuLauncher
 			return BitConverter.ToInt32(bytes, 0);
 		}
 
-		public static string GerRandomString(int len)
+		public static string GetRandomString(int len)
 		{
 			string randomString = string.Empty;
 			for (int i = 0; i < len; i++)
@@ -1307,7 +1307,7 @@ namespace MuLauncher
 			{
 				var appName = System.IO.Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName);
 				var featureControlRegKey = "HKEY_CURRENT_USER\\Software\\Microsoft\\Internet Explorer\\Main\\FeatureControl\\";
-				var value = GeoEmulationModee(ieVersion);
+				var value = GetBrowserEmulationMode(ieVersion);
 				Registry.SetValue(featureControlRegKey + "FEATURE_BROWSER_EMULATION",
 												appName, value, RegistryValueKind.DWord);
 				Registry.SetValue(featureControlRegKey + "FEATURE_ENABLE_CLIPCHILDREN_OPTIMIZATION",
@@ -1338,7 +1338,7 @@ namespace MuLauncher
 			}
 			return browserVersion;
 		}
-		private static uint GeoEmulationModee(int browserVersion)
+		private static uint GetBrowserEmulationMode(int browserVersion)
 
 		{
 			uint mode = 11000; // Internet Explorer 11. Webpages containing standards-based !DOCTYPE directives are displayed in IE11 Standards mode. 
