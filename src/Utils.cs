@@ -236,17 +236,17 @@ namespace MuLauncher
 		}
 		public static string Md5(string str, bool needEncode = false)
 		{
-			string text = str;
+			string input = str;
 			if (needEncode)
 			{
-				text = Utils.Encode(str);
+				input = Utils.Encode(str);
 			}
 			string result = string.Empty;
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(input))
 			{
 				using (MD5 md5 = MD5.Create())
 				{
-					result = Utils.GetMd5Hash(md5, text);
+					result = Utils.GetMd5Hash(md5, input);
 				}
 			}
 			return result;
@@ -841,7 +841,7 @@ namespace MuLauncher
 			bool result;
 			try
 			{
-				int num = Convert.ToInt32(str);
+				Convert.ToInt32(str);
 				result = true;
 			}
 			catch
@@ -877,7 +877,7 @@ namespace MuLauncher
 
 		public static void SetCertificatePolicy()
 		{
-			ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Delegate.Combine(ServicePointManager.ServerCertificateValidationCallback, new RemoteCertificateValidationCallback(Utils.RemoteCertificateValidate));
+			ServicePointManager.ServerCertificateValidationCallback += Utils.RemoteCertificateValidate;
 		}
 
 		private static bool RemoteCertificateValidate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors error)
@@ -1223,10 +1223,10 @@ namespace MuLauncher
 				{
 					try
 					{
-						int num = ieVersionEmulation(ieVersion());
-						if (num != 0)
+						int emulationMode = ieVersionEmulation(ieVersion());
+						if (emulationMode != 0)
 						{
-							registryKey.SetValue(fileName, num);
+							registryKey.SetValue(fileName, emulationMode);
 						}
 						registryKey.Close();
 					}
