@@ -1,4 +1,3 @@
-using MuLauncher;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -52,7 +51,7 @@ namespace MuLauncher
         private String userIsBindUrl = " https://www.game-portal.example/xyapi/account/userIsBind";
 
         //手机登录接口
-        private String moblieLoginUrl = "  https://www.game-portal.example/xyapi/account/mobileLogin";
+        private String mobileLoginUrl = "  https://www.game-portal.example/xyapi/account/mobileLogin";
         //发送短信验证码
         private String sendCodeUrl = " https://www.game-portal.example/xyapi/account/sendMobileCode";
 
@@ -192,8 +191,7 @@ namespace MuLauncher
                     String errno = array[0]["errno"].ToString();
                     if (errno == "0")
                     {
-                        string string1 = array[0]["msg"].ToString();
-                        MessageBox.Show(string1, "提示");
+                        MessageBox.Show(array[0]["msg"].ToString(), "提示");
                         return true;
                     }
                     else
@@ -686,7 +684,7 @@ namespace MuLauncher
             {
                 bool success;
                 string content;
-                Command.HttpPost(moblieLoginUrl, byteArray, out success, out content);
+                Command.HttpPost(mobileLoginUrl, byteArray, out success, out content);
 
                 if (success)
                 {

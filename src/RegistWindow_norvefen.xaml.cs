@@ -113,7 +113,6 @@ namespace MuLauncher
         private void PhonePreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
             System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("[^0-9]+");
-            bool b = re.IsMatch(e.Text);
             e.Handled = re.IsMatch(e.Text);
         }
 
