@@ -612,7 +612,7 @@ namespace MuLauncher
             }
             return false;
         }
-        private void StartGame(bool shotTips = false)
+        private void StartGame(bool showTips = false)
         {
             String gameName = _serverInstance.GetGameName(_serverInstance._selectGame);
             String gameStartPath = Utils.getGameStartPath(_serverInstance._selectGame, gameName);
@@ -620,7 +620,7 @@ namespace MuLauncher
             String tip = CheckStartGame();
             if (tip.Length > 0)
             {
-                if (shotTips)
+                if (showTips)
                     MessageBox.Show(tip, "提示");
             }
             else

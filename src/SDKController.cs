@@ -131,7 +131,7 @@ namespace MuLauncher
             }
             else
             {
-                return _serverInstance.GetFrogetUrl(_serverInstance._selectGame);
+                return _serverInstance.GetForgetUrl(_serverInstance._selectGame);
             }
             return null;
         }

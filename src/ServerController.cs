@@ -90,7 +90,7 @@ namespace MuLauncher
             return GetModelValue(gameId, data => data.operid);
         }
 
-        public string GetFrogetUrl(string gameId)
+        public string GetForgetUrl(string gameId)
         {
             return GetModelValue(gameId, data => data.pwd);
         }

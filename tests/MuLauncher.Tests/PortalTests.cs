@@ -65,7 +65,7 @@ namespace MuLauncher.Tests
             Assert.Equal("1.0.3", _server.GetGameVersion("1001"));
             Assert.Equal(new[] { "mu", "img1", "news1", "pkg1", "g1", "o1", "pwd1", "pact1" }, new[] {
                 _server.GetGameName("1001"), _server.GetImageURL("1001"), _server.GetNoticeURL("1001"), _server.GetGameUrl("1001"),
-                _server.GetGid("1001"), _server.GetOperid("1001"), _server.GetFrogetUrl("1001"), _server.GetAgreementUrl("1001") });
+                _server.GetGid("1001"), _server.GetOperid("1001"), _server.GetForgetUrl("1001"), _server.GetAgreementUrl("1001") });
             Assert.Equal("pkg2", _server.GetUpdateUrl("1002"));
             Assert.EndsWith("1002.zip.tmp", _server.GetUpdatePath("1002"));
 
