@@ -557,7 +557,6 @@ namespace MuLauncher
                 AccountBox.Text = _xmlRoot.GetAttribute("account");
                 PasswordBox.Password = _xmlRoot.GetAttribute("password");
             }
-            string uName = _SDKController._uname;
         }
 
         private void RefreshServer()
@@ -835,9 +834,9 @@ namespace MuLauncher
             }
             else
             {
-                if (_serverInstance._retryModTims < 2 || _serverInstance._retryModTims % 2 == 1)
+                if (_serverInstance._retryModTimes < 2 || _serverInstance._retryModTimes % 2 == 1)
                 {
-                    _serverInstance._retryModTims++;
+                    _serverInstance._retryModTimes++;
                     RequestModelList();
                 }
                 else
@@ -845,7 +844,7 @@ namespace MuLauncher
                     System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(webEx.Message, "提示ModList", System.Windows.Forms.MessageBoxButtons.RetryCancel);
                     if (result == System.Windows.Forms.DialogResult.Retry)
                     {
-                        _serverInstance._retryModTims++;
+                        _serverInstance._retryModTimes++;
                         RequestModelList();
                     }
                 }
@@ -1047,14 +1046,13 @@ namespace MuLauncher
         public void SetProgressBar(long value)
         {
             //value为下载的进度
-            double tempValue = value * _downloadPercent / 100;
-            curDownSize = (long)value;
+            curDownSize = value;
             if (progressWindow != null)
             {
                 if (progressWindow.Maximum != downSizeMax)
                     progressWindow.Maximum = (long)downSizeMax;
                 progressWindow.Value = value;
-                progressWindow.SetWaitStr(string.Format("加载进度{0}/{1}", Utils.GetFileSize((value)), Utils.GetFileSize((long)downSizeMax)));
+                progressWindow.SetWaitStr(string.Format("加载进度{0}/{1}", Utils.GetFileSize(value), Utils.GetFileSize((long)downSizeMax)));
             }
         }
 

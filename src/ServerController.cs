@@ -13,7 +13,7 @@ namespace MuLauncher
 
         public ModelList _modelList;
         public string _modResVer;//服务器上的游戏版本
-        public int _retryModTims;
+        public int _retryModTimes;
 
         public string _selectGame = "";
         public string _selectServerId = "";
